@@ -1,0 +1,8 @@
+using vs.com.dalbero.gardenor.fdr.util;
+
+namespace vs.com.dalbero.gardenor.fdr.util
+{
+    class LogHelper
+    {
+    }
+}
