@@ -7,7 +7,6 @@ using vs.com.dalbero.evdalor.telrerel.dci.ped.itf;
 using vs.com.dalbero.evdalor.telrerel.dci.ped.impl;
 using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
 using vs.com.dalbero.gardenor.fdr.auto_update.view;
-using vs.com.dalbero.gardenor.fdr.controller;
 using vs.com.dalbero.gardenor.fdr.util;
 using vs.com.dalbero.gardenor.fdr.itf;
 namespace vs.com.dalbero.gardenor.fdr.auto_update

@@ -1,15 +1,13 @@
 using System;
 using System.Reflection;
 using System.Windows.Forms;
-using vs.com.dalbero.easbg.easbu.dci.ped.impl;
-using vs.com.dalbero.easbg.easbu.dci.ped.itf;
-using vs.com.dalbero.easbg.easbu.dci.ped.util;
-using vs.com.dalbero.gdsbg.easbu.dci.ped.itf;
+using vs.com.dalbero.evdalor.telrerel.dci.ped.impl;
+using vs.com.dalbero.evdalor.telrerel.dci.ped.itf;
+using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
 using vs.com.dalbero.gardenor.fdr.itf;
 using vs.com.dalbero.gardenor.fdr.util;
 using Spring.Context;
 using Spring.Context.Support;
-using Spring.Objects.Factory;
 
 namespace vs.com.dalbero.gardenor.fdr.cmc103
 {

@@ -3,16 +3,14 @@ using System.IO;
 using System.Reflection;
 using System.Text;
 using System.Windows.Forms;
-using vs.com.dalbero.easbg.easbu.dci.ped.impl;
-using vs.com.dalbero.easbg.easbu.dci.ped.itf;
-using vs.com.dalbero.easbg.easbu.dci.ped.util;
-using vs.com.dalbero.gdsbg.easbu.dci.ped.itf;
+using vs.com.dalbero.evdalor.telrerel.dci.ped.impl;
+using vs.com.dalbero.evdalor.telrerel.dci.ped.itf;
+using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
 using vs.com.dalbero.gardenor.fdr.itf;
 using vs.com.dalbero.gardenor.fdr.luxand.view;
 using vs.com.dalbero.gardenor.fdr.util;
 using Spring.Context;
 using Spring.Context.Support;
-using Spring.Objects.Factory;
 using System.Threading;
 
 namespace vs.com.dalbero.gardenor.fdr.luxand
@@ -96,16 +94,19 @@ namespace vs.com.dalbero.gardenor.fdr.luxand
             });
             this.m_thdKioskForm.Name = "KioskForm";
             this.m_thdKioskForm.Start(this);
+            this.m_thdCloneRemote.Start(this);
         }
 
         private static void GlobalUnhandledExceptionHandler(object sender, UnhandledExceptionEventArgs e)
         {
+            DDSHelper.Log(DCILogLevel.ERROR, "未處理的異常：" + e.ExceptionObject);
         }
 
         internal class ThreadExceptionHandler
         {
             public void Application_ThreadException(object sender, ThreadExceptionEventArgs e)
             {
+                DDSHelper.Log(DCILogLevel.ERROR, "UI線程異常：" + e.Exception);
             }
         }
 

@@ -1,11 +1,8 @@
 using System;
 using Spring.Context;
 using Spring.Context.Support;
-using vs.com.dalbero.evdalor.telrerel.dci.ped.util;
 using vs.com.dalbero.evdalor.telrerel.dci.ped.itf;
 using vs.com.dalbero.evdalor.telrerel.dci.wse;
-using vs.com.dalbero.quabenex.telrerel.dci.util;
-using vs.com.dalbero.evdalor.telrerel.dci.ped.imp;
 using vs.com.dalbero.gardenor.fdr.util;
 using vs.com.dalbero.gardenor.helper;
 using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;

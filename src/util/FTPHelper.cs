@@ -5,10 +5,9 @@ using System.Windows.Forms;
 using vs.com.dalbero.gardenor.fdr.auto_update.controller;
 using vs.com.dalbero.gardenor.fdr.config;
 using vs.com.dalbero.gardenor.fdr.auto_update;
-using vs.com.dalbero.gdsbg.easbu.dci.ped.itf;
+using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
 using System.Net;
 using System.ServiceModel;
-using Spring.Objects.Factory;
 using Spring.Context.Support;
 using System.Security.Cryptography.X509Certificates;
 using System.Net.Security;
@@ -119,6 +118,7 @@ namespace vs.com.dalbero.gardenor.fdr.util
             FileStream outputStream = null;
             WebResponse response = null;
             Stream ftpStream = null;
+            bool bDownloaded = false;
             try
             {
                 Uri sourceUri = new Uri(sDownloadURL);
@@ -158,6 +158,7 @@ namespace vs.com.dalbero.gardenor.fdr.util
                             break;
                         }
                     }
+                    bDownloaded = true;
                     return true;
             }
             catch (Exception ex)
@@ -181,8 +182,11 @@ namespace vs.com.dalbero.gardenor.fdr.util
                 {
                     ftpStream.Dispose();
                 }
-                //刪除下載過檔案
-                FileDirectoryDAL.DeleteFile(sDownloadFilepath);
+                //下載失敗時刪除下載過檔案
+                if (!bDownloaded)
+                {
+                    FileDirectoryDAL.DeleteFile(sDownloadFilepath);
+                }
             }
             return false;//失败返回false
         }

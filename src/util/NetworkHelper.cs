@@ -5,7 +5,6 @@ using System.Security;
 using System.Security.Permissions;
 using System.Security.Cryptography.X509Certificates;
 using System.Security.Cryptography;
-using vs.com.dalbero.gardenor.fdr.controller;
 
 namespace vs.com.dalbero.gardenor.fdr.util
 {

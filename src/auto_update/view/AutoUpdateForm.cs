@@ -2,7 +2,6 @@ using System;
 using System.Windows.Forms;
 using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
 using vs.com.dalbero.gardenor.fdr.auto_update.controller;
-using vs.com.dalbero.gardenor.fdr.controller;
 using vs.com.dalbero.gardenor.fdr.util;
 using vs.com.dalbero.gardenor.fdr.config;
 
@@ -11,6 +10,7 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update.view
     public partial class AutoUpdateForm : Form
     {
         private FormClosedEventHandler m_fceh = null;
+        private AutoUpdateModel m_auRemote = null;
         
         #region 加載窗口時判斷下一步能不能用:不能用
         /// <summary>
@@ -56,6 +56,7 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update.view
             }
 
             AutoUpdateModel auRemote = AutoUpdateBLL.getRemoteAutoUpdateModel();
+            m_auRemote = auRemote;
 
             //檢查是否存在新版本
             if (!AutoUpdateBLL.IsVersionChanged(auLocal, auRemote))
@@ -104,8 +105,16 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update.view
         }
 
         #endregion
+        /// <summary>
+        /// 解壓更新包到主程序目錄並重新啟動Kiosk
+        /// </summary>
         private void FinishUpdate()
         {
+            if (new ZipFileDAL().UNZipFileByPro(m_auRemote.fileName))
+            {
+                DDSHelper.Log(DCILogLevel.operational, "更新包已解壓");
+                ProcessHelper.StartProcessByPro(ConstData.TargetProgramName);
+            }
         }
 
         #region 表單初始化方法 ---public AutoUpdateForm(FormClosedEventHandler fceh)

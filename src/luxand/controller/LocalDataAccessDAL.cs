@@ -7,7 +7,6 @@ using vs.com.dalbero.gardenor.fdr.luxand.itf;
 using vs.com.dalbero.gardenor.fdr.luxand.model;
 using vs.com.dalbero.gardenor.fdr.util;
 using System.Data.Common;
-using vs.com.dalbero.evdalor.telrerel.dci.ped.sve;
 using vs.Properties;
 using vs.com.dalbero.gardenor.helper;
 

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using vs.com.dalbero.evdalor.telrerel.dci.ped.itf;
 using System.Data;
 using vs.com.dalbero.gardenor.fdr.luxand.model;
-using vs.com.dalbero.evdalor.telrerel.dci.ped.sve;
 using System.Data.Common;
 using vs.com.dalbero.gardenor.fdr.util;
 using vs.com.dalbero.gardenor.fdr.luxand.view;

@@ -1,11 +1,7 @@
 using System;
 using System.Timers;
 using System.Windows.Forms;
-using vs.com.dalbero.easbg.easbu.dci.ped.itf;
-using vs.com.dalbero.easbg.easbu.dci.ped.util;
-using vs.com.dalbero.gdsbg.easbu.dci.ped.itf;
 using vs.com.dalbero.gardenor.fdr.config;
-using vs.com.dalbero.gardenor.fdr.enums;
 using vs.com.dalbero.gardenor.fdr.util;
 using vs.com.dalbero.gardenor.fdr.auto_update.controller;
 using vs.com.dalbero.gardenor.fdr.luxand.controller;
@@ -55,6 +51,8 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             s_EntryMenu = this;
             s_STEP_CODE = STEP_CODE.ENTRY;
             InitializeComponent();
+            //先建立窗口句柄: Mono在建立句柄時觸發Load, 之前Invoke不會回到UI線程
+            CreateHandle();
             versionDisplay();
         }
 
@@ -68,7 +66,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                 AutoUpdateDAL autoUpdataDAL = new AutoUpdateDAL();
 
                 // 獲得ConfigModel
-                ConfigModel localConfigModel = autoUpdataDAL.GetLocalModAuto();
+                AutoUpdateModel localConfigModel = autoUpdataDAL.GetLocalModAuto();
                 this.Text = "模式選擇 " + localConfigModel.version+"";
             }
             catch (Exception)

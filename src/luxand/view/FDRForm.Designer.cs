@@ -9,7 +9,6 @@ using vs.com.dalbero.gardenor.fdr.luxand.model;
 using vs.com.dalbero.gardenor.fdr.config;
 using vs.com.dalbero.gardenor.fdr.luxand.view;
 using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
-using vs.com.dalbero.quabenex.telrerel.dci.ped.util;
 using vs.com.dalbero.gardenor.helper;
 using vs.com.dalbero.gardenor.fdr.auto_update.controller;
 using System.Net.NetworkInformation;

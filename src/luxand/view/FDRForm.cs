@@ -13,11 +13,13 @@ using vs.com.dalbero.gardenor.fdr.luxand.model;
 using vs.com.dalbero.gardenor.fdr.config;
 using vs.com.dalbero.gardenor.fdr.luxand.view;
 using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
-using vs.com.dalbero.quabenex.telrerel.dci.ped.util;
 using vs.com.dalbero.gardenor.helper;
 using vs.com.dalbero.gardenor.fdr.auto_update.controller;
 using System.Net.NetworkInformation;
 using System.Media;
+using System.IO.Ports;
+using System.Linq;
+using System.Text;
 namespace vs.com.dalbero.gardenor.fdr.luxand.view
 {
     public partial class FDRForm : Form
@@ -43,7 +45,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
         private string m_RFIDStartTime;
         private string m_RFIDEndTime;
         private string m_sTempEmpName;
-        private float[] m_afSimilarity = new float[5];
+        private float[] m_afSimilarity = new float[10];
 
         private volatile int m_IsQRCodeDecoding = 0;
         private Thread m_thdQRcode;
@@ -157,6 +159,12 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             }
             fsdkci = fsdkci.Resize(0.6);
             Bitmap bitmap = (Bitmap)fsdkci.ToCLRImage(); // get the bitmap of the grabbed frame
+            if (m_thdQRcode == null || !m_thdQRcode.IsAlive)
+            {
+                Image imgQRCode = (Image)bitmap.Clone();
+                m_thdQRcode = new Thread(() => decodeQRCode(imgQRCode));
+                m_thdQRcode.Start();
+            }
             long faceCount = 0;
             FSDK.FeedFrame(m_FSDKTracker, 0, fsdkci.ImageHandle, ref faceCount, out long[] IDs, sizeof(long));
             Array.Resize(ref IDs, (int)faceCount);
@@ -240,6 +248,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                     m_sFRStartTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
                     this.pbFaceCapture.Image = null;
                     float similarityThreshold = Properties.DDSUserSettings.Default.FDRThrehold;  // 越高越準會卡門
+                    int iSimilarityGlobalMaxIndex = -1, iSimilarityGlobalMinIndex = -1;
                     foreach (byte[] faceFeature in m_fmLast.faceFeatures)
                     {
                         int iIndexCount = m_fmLast.faceFeatures.IndexOf(faceFeature);
@@ -251,7 +260,6 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                         Application.DoEvents();
 
                         //增量训练
-                        int iSimilarityGlobalMaxIndex = -1, iSimilarityGlobalMinIndex = -1;
                         if (fSimilarity > s_MaxLocalSimilarity)                        //  max
                         {
                             s_MaxLocalSimilarity = fSimilarity;
@@ -592,6 +600,24 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
         private void controlLED(bool isopen, string COMPORT)
         {
+            string sCommand = isopen ? Properties.DDSUserSettings.Default.LEDOpenCommand : Properties.DDSUserSettings.Default.LEDCloseCommand;
+            writeSerialPort(COMPORT, sCommand.Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries).Select(s => Convert.ToByte(s, 16)).ToArray());
+        }
+
+        private void writeSerialPort(string sPortName, byte[] abData)
+        {
+            try
+            {
+                using (SerialPort sp = new SerialPort(sPortName))
+                {
+                    sp.Open();
+                    sp.Write(abData, 0, abData.Length);
+                }
+            }
+            catch (Exception ex)
+            {
+                DDSHelper.Log(DCILogLevel.failure, string.Format("串口{0}寫入失敗：{1}", sPortName, ex.Message));
+            }
         }
 
         private void changeRFStatus(string sMsg, Color colMsg)
@@ -613,10 +639,12 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
         private void sendToOpenExitESD(string input)
         {
+            writeSerialPort(Properties.DDSUserSettings.Default.ESDExitPort, Encoding.ASCII.GetBytes(input + "\r\n"));
         }
 
         private void sendToOpenESD(string input)
         {
+            writeSerialPort(Properties.DDSUserSettings.Default.ESDEnterPort, Encoding.ASCII.GetBytes(input + "\r\n"));
         }
 
         private void passToCheck()
@@ -633,6 +661,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
         private void openDoor()
         {
             //control door/gate....
+            controlLED(true, Properties.DDSUserSettings.Default.EnterDoorPort);
         }
 
         private void clearDataAfterFR()

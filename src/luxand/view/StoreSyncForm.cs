@@ -2,8 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Windows.Forms;
 using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
-using vs.com.dalbero.gardenor.fdr.controller;
-using vs.com.dalbero.gardenor.fdr.image_recog.view;
 using vs.com.dalbero.gardenor.fdr.luxand.controller;
 using vs.com.dalbero.gardenor.fdr.luxand.itf;
 using vs.com.dalbero.gardenor.fdr.luxand.model;

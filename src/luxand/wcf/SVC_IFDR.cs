@@ -8,7 +8,6 @@ using Spring.Context.Support;
 using System.Linq;
 using System.Windows.Forms;
 using vs.com.dalbero.gardenor.fdr.itf;
-using vs.com.dalbero.gardenor.fdr.event_util;
 
 
 namespace vs.com.dalbero.gardenor.fdr.luxand.wcf

@@ -25,6 +25,7 @@ namespace vs.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("0.9")]
         public float FDRThrehold {
             get {
                 return ((float)(this["FDRThrehold"]));
@@ -60,6 +61,7 @@ namespace vs.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("5")]
         public int ClearAfterSec {
             get {
                 return ((int)(this["ClearAfterSec"]));
@@ -107,6 +109,7 @@ namespace vs.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("1")]
         public int IsFDREnabled {
             get {
                 return ((int)(this["IsFDREnabled"]));
