@@ -1,10 +1,14 @@
 // Stand-in for the host program of the platform ("DCI"/DDS system): loads conf/DCIConfig.xml, creates the
 // application named on the command line (or, given none, the one that the configuration names) and runs
-// init() and start() until the application stops. Not the platform's own code.
+// init() and start() until the application stops (or Ctrl+C stops it). Not the platform's own code.
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
+using System.Threading;
 using System.Xml;
+using Mono.Unix;
+using Mono.Unix.Native;
 using Spring.Context;
 using Spring.Context.Support;
 using vs.com.dalbero.evdalor.telrerel.dci.ped.impl;
@@ -31,17 +35,28 @@ namespace DCIHost
 
         public static int Main(string[] args)
         {
-            Environment.CurrentDirectory = AppDomain.CurrentDomain.BaseDirectory;
+            // ProcessHelper.StartProcessByPro starts the host by a Windows path ("folder\\DCIHost.exe"): its folder
+            // is then the one before the last '\\', and the assemblies beside it are looked up there
+            string sFolder = Path.GetDirectoryName(Assembly.GetEntryAssembly().Location.Replace('\\', '/'));
+            AppDomain.CurrentDomain.AssemblyResolve += delegate(object sender, ResolveEventArgs e)
+            {
+                string sAssembly = Path.Combine(sFolder, new AssemblyName(e.Name).Name + ".dll");
+                return File.Exists(sAssembly) ? Assembly.LoadFrom(sAssembly) : null;
+            };
+            Environment.CurrentDirectory = sFolder;
             string sConfigFile = Path.Combine("conf", "DCIConfig.xml");
             IApplicationContext context = LoadContext(sConfigFile);
 
             string sApplication = args.Length > 0 ? args[0] : ((DCIConfiguration)context["DCIConfiguration"]).Application;
             DCIApplicationBase application = (DCIApplicationBase)context.GetObject(sApplication);
-            Console.CancelKeyPress += delegate(object sender, ConsoleCancelEventArgs e)
+            // Ctrl+C
+            Thread signals = new Thread(delegate()
             {
-                e.Cancel = true;
+                UnixSignal.WaitAny(new[] { new UnixSignal(Signum.SIGINT), new UnixSignal(Signum.SIGTERM) });
                 application.stop();
-            };
+            });
+            signals.IsBackground = true;
+            signals.Start();
 
             if (application.init()) application.start();
             Environment.Exit(0);

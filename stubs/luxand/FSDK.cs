@@ -263,9 +263,16 @@ namespace Luxand
                 if (!s_nextFrame.TryGetValue(cameraHandle, out frame)) return -1;
                 s_nextFrame[cameraHandle] = frame + 1;
             }
-            using (Image image = Image.FromFile(files[frame % files.Length]))
-                imageHandle = FSDK.AddImage(new Bitmap(image));
-            return FSDK.FSDKE_OK;
+            try
+            {
+                using (Image image = Image.FromFile(files[frame % files.Length]))
+                    imageHandle = FSDK.AddImage(new Bitmap(image));
+                return FSDK.FSDKE_OK;
+            }
+            catch (Exception)
+            {
+                return -1; // a frame that is gone or not written whole yet
+            }
         }
     }
 }
