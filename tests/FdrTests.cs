@@ -54,8 +54,9 @@ namespace FDR.Tests
             Harness.SetField(typeof(FDRForm), null, "s_MaxLocalSimilarity", 0.0f);
             Harness.SetField(typeof(FDRForm), null, "s_MinLocalSimilarity", 1.0f);
 
-            Harness.Execute(Harness.Remote, "INSERT INTO EMPCARD_GG_RLSB (EMPNO, EMPNAME, CARDID) VALUES ('T100', 'Amy', 'C100')");
-            Harness.Execute(Harness.Remote, "INSERT INTO face_picture (empno, card_id, empname, update_time, create_time) VALUES ('T100', 'C100', 'Amy', NOW(), NOW())");
+            Harness.Execute(Harness.Remote, "INSERT INTO EMPCARD_GG_RLSB (EMPNO, EMPNAME, CARDID) VALUES (:emp, :name, :card)", "emp", "T100", "name", "Amy", "card", "C100");
+            Harness.Execute(Harness.Remote, "INSERT INTO face_picture (empno, card_id, empname, update_time, create_time) VALUES (:emp, :card, :name, :t, :t)",
+                "emp", "T100", "card", "C100", "name", "Amy", "t", DateTime.Now);
         }
 
         private void start(bool bCamera)
@@ -169,12 +170,12 @@ namespace FDR.Tests
         {
             DDSUserSettings.Default.IsFDREnabled = 0;
             new LocalDataAccessDAL().saveFacePicture("OLD1", "T100", "Amy", DateTime.Now, null, new[] { Harness.Template(Harness.Face(42)) }.ToList());
-            Harness.Execute(Harness.Remote, "UPDATE face_picture SET card_id = 'OLD1' WHERE empno = 'T100'");
+            Harness.Execute(Harness.Remote, "UPDATE face_picture SET card_id = :card WHERE empno = :emp", "card", "OLD1", "emp", "T100");
             start(false);
             putCard("COM7", "C100");
 
             Assert.Equal("T100", waitForLog("刷卡模式").empNo);
-            Assert.True(Harness.WaitFor(() => (string)Harness.Query(Harness.Remote, "SELECT card_id FROM face_picture WHERE empno = 'T100'").Rows[0][0] == "C100"));
+            Assert.True(Harness.WaitFor(() => (string)Harness.Query(Harness.Remote, "SELECT card_id FROM face_picture WHERE empno = :emp", "emp", "T100").Rows[0][0] == "C100"));
         }
 
         [Fact]

@@ -87,7 +87,7 @@ namespace FDR.Tests
             File.Delete("FDR_Local.db");
             foreach (string sTable in new[] { "face_picture", "face_white_list", "face_recognize_log", "errorlog" })
                 Execute(Remote, "DELETE FROM " + sTable);
-            Execute(Remote, "DELETE FROM EMPCARD_GG_RLSB WHERE EMPNO LIKE 'T%'");
+            Execute(Remote, "DELETE FROM EMPCARD_GG_RLSB WHERE EMPNO LIKE :made", "made", "T%");
         }
 
         public static bool WaitFor(Func<bool> condition, int iSeconds = 20)

@@ -20,15 +20,16 @@ namespace FDR.Tests
             Harness.ResetStores();
             DateTime dtNow = DateTime.Now;
             byte[][] features = Enumerable.Range(1, 10).Select(i => Harness.Template(Harness.Face(i))).ToArray();
-            Harness.Execute(Harness.Remote, "INSERT INTO face_picture (empno, card_id, empname, feature1, feature2, feature3, feature4, feature5, feature6, feature7, feature8, feature9, feature10, update_time, create_time) VALUES ('T001', 'C001', 'Ten', :f1, :f2, :f3, :f4, :f5, :f6, :f7, :f8, :f9, :f10, :t, :t)",
+            Harness.Execute(Harness.Remote, "INSERT INTO face_picture (empno, card_id, empname, feature1, feature2, feature3, feature4, feature5, feature6, feature7, feature8, feature9, feature10, update_time, create_time) VALUES (:emp, :card, :name, :f1, :f2, :f3, :f4, :f5, :f6, :f7, :f8, :f9, :f10, :t, :t)", "emp", "T001", "card", "C001", "name", "Ten",
                 "f1", features[0], "f2", features[1], "f3", features[2], "f4", features[3], "f5", features[4], "f6", features[5], "f7", features[6], "f8", features[7], "f9", features[8], "f10", features[9], "t", dtNow);
-            Harness.Execute(Harness.Remote, "INSERT INTO face_picture (empno, card_id, empname, feature1, update_time, create_time) VALUES ('T002', 'C002', 'One', :f1, :t, :t)", "f1", features[0], "t", dtNow);
-            Harness.Execute(Harness.Remote, "INSERT INTO face_white_list (id, cardid, cardno, updatetime, flag) VALUES (7, 'W007', 'w007', :t, 1), (8, 'W008', 'W008', :t, 0)", "t", dtNow);
+            Harness.Execute(Harness.Remote, "INSERT INTO face_picture (empno, card_id, empname, feature1, update_time, create_time) VALUES (:emp, :card, :name, :f1, :t, :t)", "emp", "T002", "card", "C002", "name", "One", "f1", features[0], "t", dtNow);
+            Harness.Execute(Harness.Remote, "INSERT INTO face_white_list (id, cardid, cardno, updatetime, flag) VALUES (:id1, :card1, :no1, :t, :on), (:id2, :card2, :card2, :t, :off)",
+                "id1", 7, "card1", "W007", "no1", "w007", "id2", 8, "card2", "W008", "t", dtNow, "on", 1, "off", 0);
 
             LocalDataAccessDAL local = new LocalDataAccessDAL();
             local.saveFacePicture("C000", "T000", "Old", dtNow.AddDays(-1), null, features.Take(1).ToList());
             local.SaveLog("kiosk", "T000", "C000", "Old", "1", "", "人臉驗證成功", "0.95", "0.1");
-            Harness.Execute(Harness.Local, "INSERT INTO errorlog (errormsg, deviceip, createtime) VALUES ('camera lost', 'kiosk', :t)", "t", dtNow);
+            Harness.Execute(Harness.Local, "INSERT INTO errorlog (errormsg, deviceip, createtime) VALUES (:msg, :ip, :t)", "msg", "camera lost", "ip", "kiosk", "t", dtNow);
             local.SaveFeatueToupdate("2", features[9], "T001");
             local.SaveFeatueToupdate("0", features[9], "T001");
 
@@ -60,7 +61,7 @@ namespace FDR.Tests
             Assert.Equal("T000", Harness.Query(Harness.Remote, "SELECT * FROM face_recognize_log").Rows.Cast<DataRow>().Single()["empNo"]);
             Assert.Empty(local.getErrorLogRecords());
             Assert.Equal("camera lost", Harness.Query(Harness.Remote, "SELECT * FROM errorlog").Rows.Cast<DataRow>().Single()["errormsg"]);
-            Assert.Equal(features[9], (byte[])Harness.Query(Harness.Remote, "SELECT feature2 FROM face_picture WHERE empno = 'T001'").Rows[0][0]);
+            Assert.Equal(features[9], (byte[])Harness.Query(Harness.Remote, "SELECT feature2 FROM face_picture WHERE empno = :emp", "emp", "T001").Rows[0][0]);
             Assert.Equal("0", local.getFaceFeatureRecords().Single().position);
 
             FDRConfigForm settings = FDRConfigForm.s_FDRConfigForm;
