@@ -75,13 +75,10 @@ namespace vs.com.dalbero.evdalor.telrerel.dci.ped.impl
             m_sName = sName;
         }
 
-        public DateTime LastHeartBeat { get; private set; }
-
         /// <summary>The platform's heartbeat table is the log here.</summary>
         public void onHeartBeating()
         {
-            LastHeartBeat = DateTime.Now;
-            m_log.write((int)DCILogLevel.LOG_DEBUG, "heartbeat " + m_sName, LastHeartBeat);
+            m_log.write((int)DCILogLevel.LOG_DEBUG, "heartbeat " + m_sName, DateTime.Now);
         }
     }
 

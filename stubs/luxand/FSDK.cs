@@ -30,7 +30,6 @@ namespace Luxand
         public struct TFacePosition
         {
             public int xc, yc, w;
-            public double angle;
         }
 
         internal static int AddImage(Bitmap bitmap)
