@@ -58,11 +58,12 @@ seccomp_sandbox=NO
 secure_chroot_dir=/var/run/vsftpd/empty
 pam_service_name=vsftpd
 CONF
-pgrep -f "vsftpd $tls/vsftpd.conf" >/dev/null || vsftpd "$tls/vsftpd.conf"
+# (the servers get none of this script's output streams, so that a pipe from it ends when it does)
+pgrep -f "vsftpd $tls/vsftpd.conf" >/dev/null || vsftpd "$tls/vsftpd.conf" >/dev/null 2>&1
 if ! pgrep -f "http.server 8021" >/dev/null; then
-    (cd "$http_root" && nohup /usr/bin/python3 -m http.server 8021 --bind localhost >/dev/null 2>&1 &)
+    (cd "$http_root" && exec /usr/bin/python3 -m http.server 8021 --bind localhost) >/dev/null 2>&1 &
 fi
 
 # The display
-pgrep -x Xvfb >/dev/null || (nohup Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 &)
+pgrep -x Xvfb >/dev/null || (Xvfb :99 -screen 0 1280x1024x24 >/dev/null 2>&1 &)
 sleep 1
