@@ -18,7 +18,8 @@ namespace FDR.Tests
 {
     /// <summary>
     /// The FDR screen behind the FaceSDK licence check (which refuses here): the form is made, and the card
-    /// reader's timer and the camera are started as FDRForm_VisibleChanged starts them once the form shows.
+    /// reader's timer and the camera are started as FDRForm_VisibleChanged starts them once the form shows,
+    /// and the clear timer's handler is added as FDRForm_Load adds it.
     /// </summary>
     public sealed class FdrTests : IDisposable
     {
@@ -70,6 +71,7 @@ namespace FDR.Tests
             m_form.Invoke(new Action(() =>
             {
                 ((System.Windows.Forms.Timer)Harness.Field(m_form, "tmrCardReader")).Start();
+                ((System.Windows.Forms.Timer)Harness.Field(m_form, "tmrClear")).Tick += (EventHandler)Delegate.CreateDelegate(typeof(EventHandler), m_form, "tmrClear_Tick");
                 if (!bCamera) return;
                 string sCamera = m_sCamera;
                 int camera = 0, tracker = 0;
@@ -130,6 +132,31 @@ namespace FDR.Tests
         }
 
         [Fact]
+        public void AFaceMatchedOnALaterFrameReplacesTheWeakestFeatureAndTheNextCardIsMeasuredAfresh()
+        {
+            byte[] face = Harness.Template(Harness.Face(42));
+            new LocalDataAccessDAL().saveFacePicture("C100", "T100", "Amy", DateTime.Now, null,
+                Enumerable.Range(1, 5).Select(i => Harness.Template(Harness.Face(i))).Concat(new[] { face }).ToList());
+            start(true);
+            Harness.ShowCamera(m_sCamera, Harness.Face(7));
+            putCard("COM7", "C100");
+            Assert.True(Harness.WaitFor(() => (int)Harness.Field(m_form, "m_FrameTimes") >= 1), "a first frame fails");
+            Harness.ShowCamera(m_sCamera, Harness.Face(42));
+
+            waitForLog("人臉驗證成功");
+            Assert.True(Harness.WaitFor(() => new LocalDataAccessDAL().getFaceFeatureRecords().Count == 1));
+            LocalFaceFeatureModel update = new LocalDataAccessDAL().getFaceFeatureRecords().Single();
+            Assert.InRange(int.Parse(update.position), 1, 5);
+            Assert.Equal(face, update.faceFeature);
+
+            Assert.True(Harness.WaitFor(() => ((Label)Harness.Field(m_form, "lbEmpNo")).Text == ""), "cleared");
+            Harness.ShowCamera(m_sCamera, Harness.Face(7));
+            putCard("COM7", "C100");
+            LocalRecognitionLogModel log = waitForLog("人臉驗證失敗");
+            Assert.True(float.Parse(log.maxSimilarity) < DDSUserSettings.Default.FDRThrehold, "the failed card's own best similarity: " + log.maxSimilarity);
+        }
+
+        [Fact]
         public void AnotherFaceFailsOnceTheFramesRunOut()
         {
             new LocalDataAccessDAL().saveFacePicture("C100", "T100", "Amy", DateTime.Now, null, new[] { Harness.Template(Harness.Face(42)), Harness.Template(Harness.Face(43)) }.ToList());
@@ -141,6 +168,7 @@ namespace FDR.Tests
             Assert.False(log.result);
             Assert.Empty(m_esdEnter.Received);
             Assert.Empty(m_door.Received);
+            Assert.True(Harness.WaitFor(() => ((Label)Harness.Field(m_form, "lbEmpNo")).Text == ""), "the screen is cleared");
         }
 
         [Fact]

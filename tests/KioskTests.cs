@@ -29,13 +29,17 @@ namespace FDR.Tests
             LocalDataAccessDAL local = new LocalDataAccessDAL();
             local.saveFacePicture("C000", "T000", "Old", dtNow.AddDays(-1), null, features.Take(1).ToList());
             local.SaveLog("kiosk", "T000", "C000", "Old", "1", "", "人臉驗證成功", "0.95", "0.1");
-            Harness.Execute(Harness.Local, "INSERT INTO errorlog (errormsg, deviceip, createtime) VALUES (:msg, :ip, :t)", "msg", "camera lost", "ip", "kiosk", "t", dtNow);
+            Harness.Execute(Harness.Local, "UPDATE recognizeLog SET id = :id", "id", 40000);
+            Harness.Execute(Harness.Local, "INSERT INTO errorlog (id, errormsg, deviceip, createtime) VALUES (:id, :msg, :ip, :t)", "id", 40001, "msg", "camera lost", "ip", "kiosk", "t", dtNow);
             local.SaveFeatueToupdate("2", features[9], "T001");
             local.SaveFeatueToupdate("0", features[9], "T001");
 
             StringWriter console = new StringWriter();
             TextWriter stdout = Console.Out;
             Console.SetOut(TextWriter.Synchronized(console));
+            string sMirror = Path.Combine("conf", "FaceDetectionRecognition", "sql", "EMPCARD_GG_RLSB.sql");
+            string sScript = File.ReadAllText(sMirror);
+            File.WriteAllText(sMirror, "/* DB Mirror */\n" + sScript);
             DCIApplicationBase kiosk;
             try
             {
@@ -45,6 +49,7 @@ namespace FDR.Tests
             finally
             {
                 Console.SetOut(stdout);
+                File.WriteAllText(sMirror, sScript);
             }
 
             EntryMenu menu = EntryMenu.s_EntryMenu;
@@ -67,6 +72,35 @@ namespace FDR.Tests
             FDRConfigForm settings = FDRConfigForm.s_FDRConfigForm;
             settings.Invoke(new Action(settings.Close));
             Assert.True(Harness.WaitFor(() => kiosk.IsStopped), "closing the settings ends the kiosk");
+        }
+
+        [Fact]
+        public void WithNothingNewTheFaceSyncSucceedsAndItsWindowClosesItself()
+        {
+            Harness.ResetStores();
+
+            StoreSyncForm sync = Harness.NewForm(() =>
+            {
+                StoreSyncForm f = new StoreSyncForm();
+                f.Visible = true;
+                return f;
+            });
+
+            Assert.True(StoreSyncForm.SyncResult);
+            Assert.True(StoreSyncForm.WhiteListSyncResult);
+            Assert.True(Harness.WaitFor(() => sync.IsDisposed, 30), "the window closes itself");
+        }
+
+        [Fact]
+        public void ARemoteFaceTableOfOver32767RowsIsCountedAndPaged()
+        {
+            Harness.ResetStores();
+            Harness.Execute(Harness.Remote, "INSERT INTO face_picture (empno, card_id, empname, update_time, create_time) SELECT CONCAT('T', seq), CONCAT('C', seq), 'Many', :t, :t FROM seq_1_to_32770", "t", DateTime.Now);
+
+            RemoteDataAccessDAL remote = new RemoteDataAccessDAL();
+
+            Assert.Equal(32770, remote.getFacePictureCount(DateTime.MinValue));
+            Assert.Equal(2, remote.getFacePicture(DateTime.MinValue, 32768, 50).Count);
         }
 
         [Fact]

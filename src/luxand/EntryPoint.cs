@@ -59,7 +59,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand
                             }
                             else if (line.StartsWith("/*"))
                             {
-                                bIsComment = true;
+                                bIsComment = -1 == line.IndexOf("*/", 2);
                             }
                             else
                             {

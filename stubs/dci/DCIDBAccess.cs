@@ -37,12 +37,12 @@ namespace DCIHost
             m_parameters.Add(Tuple.Create(sName, dbType, oValue));
         }
 
-        /// <summary>The given SQL names parameters :name and writes a literal colon as &amp;colon;.</summary>
+        /// <summary>The given SQL names parameters :name.</summary>
         private DbCommand createCommand(string sSql, IDbTransaction transaction)
         {
             if (m_connection.State != ConnectionState.Open) m_connection.Open();
             DbCommand command = m_connection.CreateCommand();
-            command.CommandText = s_ParameterName.Replace(sSql, "@$1").Replace("&colon;", ":");
+            command.CommandText = s_ParameterName.Replace(sSql, "@$1");
             command.Transaction = (DbTransaction)transaction;
             foreach (Tuple<string, DbType, object> p in m_parameters)
             {

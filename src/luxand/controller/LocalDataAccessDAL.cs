@@ -9,6 +9,7 @@ using vs.com.dalbero.gardenor.fdr.util;
 using System.Data.Common;
 using vs.Properties;
 using vs.com.dalbero.gardenor.helper;
+using vs.com.dalbero.quabenex.telrerel.dci.ped.itf;
 
 namespace vs.com.dalbero.gardenor.fdr.luxand.controller
 {
@@ -58,7 +59,7 @@ SELECT * FROM face_white_list WHERE {0}=:FilterValue
             {
             
 
-                int totalCardNo = Convert.ToInt16(idcidba.executeScalar("SELECT count(*) FROM faces", null));
+                int totalCardNo = Convert.ToInt32(idcidba.executeScalar("SELECT count(*) FROM faces", null));
                 return totalCardNo;
             }
             finally
@@ -108,7 +109,7 @@ SELECT * FROM face_white_list WHERE {0}=:FilterValue
 
                 int rowEffected = idcidba.executeUpdate(@"
 INSERT INTO recognizeLog (kioskNo, empNo, cardNo, empName, result, direction, description, createTime, maxSimilarity, minSimilarity) 
-VALUES (:kioskNo, :empNo, :cardNo, :empName, :result, :direction, :description, strftime('%Y-%m-%d %H&colon;%M&colon;%S','now','localtime'), :maxSimilarity, :minSimilarity)
+VALUES (:kioskNo, :empNo, :cardNo, :empName, :result, :direction, :description, strftime('%Y-%m-%d %H:%M:%S','now','localtime'), :maxSimilarity, :minSimilarity)
 ", null);
                 return rowEffected;
             }
@@ -176,8 +177,9 @@ SELECT * FROM faces WHERE {0}
               
                 return fm;
             }
-            catch (Exception)
+            catch (Exception ex)
             {
+                DDSHelper.Log(DCILogLevel.ERROR, "讀取人臉資料失敗：" + ex.Message);
                 return null;
             }
             finally
@@ -194,7 +196,7 @@ SELECT * FROM faces WHERE {0}
             
 
                 idcidba.clearParameters();
-                idcidba.addParameter("RecID", DbType.Int16, RecID);
+                idcidba.addParameter("RecID", DbType.Int32, RecID);
                 int rowEffected = idcidba.executeUpdate(@"
 DELETE FROM facesupdates WHERE id=:RecID
 ", null);
@@ -214,7 +216,7 @@ DELETE FROM facesupdates WHERE id=:RecID
             
 
                 idcidba.clearParameters();
-                idcidba.addParameter("RecID", DbType.Int16, RecID);
+                idcidba.addParameter("RecID", DbType.Int32, RecID);
                 int rowEffected = idcidba.executeUpdate(@"
 DELETE FROM errorlog WHERE id=:RecID
 ", null);
@@ -234,7 +236,7 @@ DELETE FROM errorlog WHERE id=:RecID
             
 
                 idcidba.clearParameters();
-                idcidba.addParameter("RecID", DbType.Int16, RecID);
+                idcidba.addParameter("RecID", DbType.Int32, RecID);
                 int rowEffected = idcidba.executeUpdate(@"
 DELETE FROM recognizeLog WHERE id=:RecID
 ", null);
@@ -263,7 +265,7 @@ SELECT * FROM facesupdates ORDER BY createTime
                 {
                     LocalFaceFeatureModel lffm = new LocalFaceFeatureModel
                     {
-                        id = Convert.ToInt16(dr["id"]),
+                        id = Convert.ToInt32(dr["id"]),
                         empNo = dr["empNo"].ToString(),
                         position = dr["position"].ToString(),
                         faceFeature = (byte[])dr["faceFeature"],
@@ -298,7 +300,7 @@ SELECT * FROM errorlog ORDER BY createtime
                 {
                     LocalErrorLogModel lelm = new LocalErrorLogModel
                     {
-                        id = Convert.ToInt16(dr["id"]),
+                        id = Convert.ToInt32(dr["id"]),
                         errormsg = dr["errormsg"].ToString(),
                         deviceip = dr["deviceip"].ToString(),
                         createtime = (DateTime)dr["createtime"]
@@ -330,7 +332,7 @@ SELECT * FROM recognizeLog ORDER BY createTime
                 {
                     LocalRecognitionLogModel lrlm = new LocalRecognitionLogModel
                     {
-                        id = Convert.ToInt16(dr["id"]),
+                        id = Convert.ToInt32(dr["id"]),
                         kioskNo = dr["kioskNo"].ToString(),
                         empNo = dr["empNo"].ToString(),
                         cardNo = dr["cardNo"].ToString(),
@@ -449,7 +451,7 @@ INSERT or replace INTO facesupdates(empNo, position, faceFeature, createTime) VA
 
 
                 idcidba.clearParameters();
-                idcidba.addParameter("id", DbType.Int16, id);
+                idcidba.addParameter("id", DbType.Int32, id);
                 idcidba.addParameter("cardid", DbType.String, cardid);
                 idcidba.addParameter("cardno", DbType.String, cardno.ToUpper());
                 idcidba.addParameter("updatetime", DbType.DateTime, updatetime);

@@ -24,8 +24,8 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.controller
 
             m_idcidba.clearParameters();
             m_idcidba.addParameter("StartAt", DbType.DateTime, dtStartAt);
-            m_idcidba.addParameter("StartPosition", DbType.Int16, StartPosition);
-            m_idcidba.addParameter("PageSize", DbType.Int16, PageSize);
+            m_idcidba.addParameter("StartPosition", DbType.Int32, StartPosition);
+            m_idcidba.addParameter("PageSize", DbType.Int32, PageSize);
 
             DataTable dt = m_idcidba.executeQuery(
                 @"
@@ -133,7 +133,7 @@ WHERE CARDID=:CARDID
         {
             m_idcidba.clearParameters();
             m_idcidba.addParameter("update_time", DbType.DateTime, startTime);
-            return Convert.ToInt16(m_idcidba.executeScalar("SELECT count(*) FROM face_picture WHERE update_time >= :update_time", null));
+            return Convert.ToInt32(m_idcidba.executeScalar("SELECT count(*) FROM face_picture WHERE update_time >= :update_time", null));
         }
 
         public int updateFaceFeature(LocalFaceFeatureModel lffm)

@@ -29,6 +29,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
         private static readonly int sr_MaxMissingRetryFRTimes = 50;
         private static float s_MaxLocalSimilarity = 0.0f;
         private static float s_MinLocalSimilarity = 1.0f;
+        private static int s_SimilarityGlobalMaxIndex = -1, s_SimilarityGlobalMinIndex = -1;
         private string m_sFDStartTime, m_sFDEndTime, m_FDEndTime,m_sFRStartTime, m_sFREndTime, m_sCameraName;
         private int m_FSDKTracker = 0, m_FSDKCameraHandle = 0;
 
@@ -104,11 +105,13 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
                 if (Properties.DDSUserSettings.Default.IsFDREnabled==1)
                 {
+                    FSDKCam.InitializeCapturing();  // 隱藏時已結束擷取
                     if (FSDK.FSDKE_OK != FSDKCam.OpenVideoCamera(ref m_sCameraName, ref m_FSDKCameraHandle))
                     {
                         MessageBox.Show("抓取相機失敗, 將關閉應用程式", "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
                         Environment.Exit(0);
                     }
+                    m_IsFaceDetectionEnabled = true;
                     FSDK.CreateTracker(ref m_FSDKTracker);
                     int err = 0; // set realtime face detection parameters
                     FSDK.SetTrackerMultipleParameters(m_FSDKTracker, "HandleArbitraryRotations=false; " +
@@ -126,11 +129,15 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                     m_thdQRcode = null;
                 }
                 Application.Idle -= new EventHandler(Application_Idle);
-                FSDK.FreeTracker(m_FSDKTracker);
-                if (FSDK.FSDKE_OK != FSDKCam.CloseVideoCamera(m_FSDKCameraHandle))
+                if (m_IsFaceDetectionEnabled)   // 只釋放顯示時開啟的相機
                 {
-                    MessageBox.Show("關閉相機失敗, 將關閉應用程式", "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
-                    Environment.Exit(0);
+                    m_IsFaceDetectionEnabled = false;
+                    FSDK.FreeTracker(m_FSDKTracker);
+                    if (FSDK.FSDKE_OK != FSDKCam.CloseVideoCamera(m_FSDKCameraHandle))
+                    {
+                        MessageBox.Show("關閉相機失敗, 將關閉應用程式", "提示", MessageBoxButtons.OK, MessageBoxIcon.Error);
+                        Environment.Exit(0);
+                    }
                 }
                 FSDKCam.FinalizeCapturing();  // finalize capturing after closing all cameras
                 if (tmrCardReader != null) tmrCardReader.Stop();
@@ -146,7 +153,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             if (FSDK.FSDKE_OK != FSDKCam.GrabFrame(m_FSDKCameraHandle, ref imageHandle)) return;  // grab frame normally
             if (m_FrameTimes == 0)
             {
-                m_sFDStartTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
+                m_sFDStartTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
             }
             FSDK.CImage fsdkci;
             try
@@ -157,7 +164,8 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             {
                 return;
             }
-            fsdkci = fsdkci.Resize(0.6);
+            using (FSDK.CImage fsdkciGrabbed = fsdkci)
+                fsdkci = fsdkciGrabbed.Resize(0.6);
             Bitmap bitmap = (Bitmap)fsdkci.ToCLRImage(); // get the bitmap of the grabbed frame
             if (m_thdQRcode == null || !m_thdQRcode.IsAlive)
             {
@@ -177,17 +185,18 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                 int left = facePosition.xc - (int)(facePosition.w * 0.6);
                 int top = facePosition.yc - (int)(facePosition.w * 0.5);
                 int size = (int)(facePosition.w * 1.2);
-                Pen pen = new Pen(Color.Green, 10);
-                gra.DrawRectangle(pen, left, top, size, size);
+                using (Pen pen = new Pen(Color.Green, 10))
+                    gra.DrawRectangle(pen, left, top, size, size);
                 if (m_FrameTimes == 0)
                 {
-                    m_sFDEndTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
+                    m_sFDEndTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
                 }
                 if (lbEmpNo.Text == "")
                 {
                     this.BeginInvoke(new RefreshResultShow(changeRFStatus), new object[] { "未讀到廠牌", Color.Red });
                 }
             }
+            gra.Dispose();
             // display the frame
             if (m_IsFDRDone)
             {
@@ -245,10 +254,9 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             {
                 if (m_fmLast != null)
                 {
-                    m_sFRStartTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
-                    this.pbFaceCapture.Image = null;
+                    m_sFRStartTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
+                    this.BeginInvoke(new Action(() => { this.pbFaceCapture.Image = null; }));
                     float similarityThreshold = Properties.DDSUserSettings.Default.FDRThrehold;  // 越高越準會卡門
-                    int iSimilarityGlobalMaxIndex = -1, iSimilarityGlobalMinIndex = -1;
                     foreach (byte[] faceFeature in m_fmLast.faceFeatures)
                     {
                         int iIndexCount = m_fmLast.faceFeatures.IndexOf(faceFeature);
@@ -257,29 +265,29 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                         FSDK.MatchFaces(ref faceTemplateUsingEyes, ref faceFeatureMatch, ref fSimilarity);
 
                         m_afSimilarity[m_fmLast.faceFeatures.IndexOf(faceFeature)] = fSimilarity;
-                        Application.DoEvents();
+                        this.BeginInvoke(new MethodInvoker(Application.DoEvents));
 
                         //增量训练
                         if (fSimilarity > s_MaxLocalSimilarity)                        //  max
                         {
                             s_MaxLocalSimilarity = fSimilarity;
-                            iSimilarityGlobalMaxIndex = iIndexCount;
+                            s_SimilarityGlobalMaxIndex = iIndexCount;
                         }
                         if (fSimilarity < s_MinLocalSimilarity)                        //  min
                         {
                             s_MinLocalSimilarity = fSimilarity;
-                            iSimilarityGlobalMinIndex = iIndexCount;
+                            s_SimilarityGlobalMinIndex = iIndexCount;
                         }
                         if (fSimilarity >= similarityThreshold && !m_IsFDRDone)
                         {
                             userCorrected(bitmap, s_MaxLocalSimilarity);
                             m_IsFREnabled = false;
                             m_IsFDRDone = true;
-                            if (iSimilarityGlobalMaxIndex != iSimilarityGlobalMinIndex
+                            if (s_SimilarityGlobalMaxIndex != s_SimilarityGlobalMinIndex
                                  && s_MinLocalSimilarity < 0.5
                                  && s_MaxLocalSimilarity > 0.5)
                             {
-                                m_ldad.SaveFeatueToupdate((iSimilarityGlobalMinIndex + 1).ToString(), faceTemplateUsingEyes, m_fmLast.empNo);
+                                m_ldad.SaveFeatueToupdate((s_SimilarityGlobalMinIndex + 1).ToString(), faceTemplateUsingEyes, m_fmLast.empNo);
                             }
                             break;
                         }
@@ -299,14 +307,14 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                         {
                             m_IsFDRDone = true;
                             this.BeginInvoke(new RefreshResultShow(changeRFStatus), new object[] { "未通過", Color.Red });
-                            m_ldad.SaveLog(m_KioskNo, lbEmpNo.Text, lbCardID.Text, lbEmpName.Text, "0", "", "人臉驗證失敗", s_MaxLocalSimilarity.ToString(), s_MinLocalSimilarity.ToString() + ";" + m_dtFDStart.ToString("yyyy/MM/dd hh:mm:ss.fff") + ";" + m_dtFRStart.ToString("yyyy/MM/dd hh:mm:ss.fff") + ";" + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+                            m_ldad.SaveLog(m_KioskNo, readLabel(lbEmpNo), readLabel(lbCardID), readLabel(lbEmpName), "0", "", "人臉驗證失敗", s_MaxLocalSimilarity.ToString(), s_MinLocalSimilarity.ToString() + ";" + m_dtFDStart.ToString("yyyy/MM/dd HH:mm:ss.fff") + ";" + m_dtFRStart.ToString("yyyy/MM/dd HH:mm:ss.fff") + ";" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
                             this.BeginInvoke(new Action(() => { tmrFREnable.Stop(); }));  // 人臉核對失敗
-                            m_sFREndTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
+                            m_sFREndTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
 
                             double dtDiffms = DateDiff(m_sFDStartTime,m_sFREndTime);
 
                             m_spAlert.Play();
-                            clearDataAfterFR();
+                            this.BeginInvoke(new Action(clearDataAfterFR));
                         }
                     }
                 }
@@ -318,7 +326,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                         m_IsFDRDone = true;
                         this.BeginInvoke(new RefreshResultShow(changeRFStatus), new object[] { "沒有資料(", Color.Red });
                         m_spAlert.Play();
-                        clearDataAfterFR();
+                        this.BeginInvoke(new Action(clearDataAfterFR));
                     }
                 }
             }
@@ -328,8 +336,8 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                 if (m_FrameTimes >= sr_MaxFrameTimes)
                 {
                     m_IsFDRDone = true;
-                    this.BeginInvoke(new RefreshResultShow(changeRFStatus), new object[] { lbEmpName.Text+"---"+lbEmpNo.Text, Color.Purple});
-                    m_sFREndTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
+                    this.BeginInvoke(new RefreshResultShow(changeRFStatus), new object[] { readLabel(lbEmpName)+"---"+readLabel(lbEmpNo), Color.Purple});
+                    m_sFREndTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
                     m_spAlert.Play();
                 }
             }
@@ -338,11 +346,11 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
         private void userCorrected(Image userimage, float similarityHigh)
         {
             m_IsFDRDone = true;
-            m_ldad.SaveLog(m_KioskNo, lbEmpNo.Text, lbCardID.Text, lbEmpName.Text, "1", "", "人臉驗證成功", similarityHigh.ToString(),  ";" + m_dtFDStart.ToString("yyyy/MM/dd hh:mm:ss.fff") + ";" + m_dtFRStart.ToString("yyyy/MM/dd hh:mm:ss.fff") + ";" + DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff"));
+            m_ldad.SaveLog(m_KioskNo, readLabel(lbEmpNo), readLabel(lbCardID), readLabel(lbEmpName), "1", "", "人臉驗證成功", similarityHigh.ToString(),  ";" + m_dtFDStart.ToString("yyyy/MM/dd HH:mm:ss.fff") + ";" + m_dtFRStart.ToString("yyyy/MM/dd HH:mm:ss.fff") + ";" + DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff"));
             this.BeginInvoke(new PassFRExam(passToCheck));
             this.BeginInvoke(new RefreshResultShow(changeRFStatus), new object[] { "驗證通過", Color.Green });
             this.BeginInvoke(new Action(() => { tmrFREnable.Stop(); }));
-            m_sFREndTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
+            m_sFREndTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
             double dtDiffms = DateDiff(m_sFRStartTime, m_sFREndTime);
         }
 
@@ -362,12 +370,20 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
         private bool checkCardInput()
         {
-            if (lbEmpName.Text == "" && lbEmpNo.Text == "")
+            if (readLabel(lbEmpName) == "" && readLabel(lbEmpNo) == "")
             {
                 return false;
             }
             else
              return true;
+        }
+
+        /// <summary>
+        /// 在UI線程讀取標籤文字(辨識線程用)
+        /// </summary>
+        private string readLabel(Label lb)
+        {
+            return (string)this.Invoke(new Func<string>(() => lb.Text));
         }
 
         private void decodeQRCode(Image image)
@@ -528,7 +544,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
         private void RFIDfire(string cardID, string empNo, string EmpName )
         {
-            m_RFIDStartTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
+            m_RFIDStartTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
             if (!string.IsNullOrEmpty(cardID))
             {
             }
@@ -538,6 +554,9 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                 m_IsFDRDone = false;
                 m_FrameTimes = 0;
                 m_FrameMatchFeatureFailedTimes = 0;
+                s_MaxLocalSimilarity = 0.0f;
+                s_MinLocalSimilarity = 1.0f;
+                s_SimilarityGlobalMaxIndex = s_SimilarityGlobalMinIndex = -1;
                 this.BeginInvoke(new ReadUserInfo(beforeFDR), new object[] { cardID, empNo, EmpName });
                 this.BeginInvoke(new Action(() => { tmrFREnable.Start(); }));
             }
@@ -545,7 +564,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             {
                 this.BeginInvoke(new Action(() => { clearinput(); }));
             }
-            m_RFIDEndTime = DateTime.Now.ToString("yyyy/MM/dd hh:mm:ss.fff");
+            m_RFIDEndTime = DateTime.Now.ToString("yyyy/MM/dd HH:mm:ss.fff");
 
         }
 

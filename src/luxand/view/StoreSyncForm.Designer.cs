@@ -44,6 +44,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             // 
             // tmrClose
             // 
+            this.tmrClose.Enabled = true;
             this.tmrClose.Interval = 15000;
             this.tmrClose.Tick += new System.EventHandler(this.tmrClose_Tick);
             // 

@@ -80,6 +80,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             {
                 bIsFaceSyncOK = downloadFaces(DateTime.MinValue);
             }
+            SyncResult = bIsFaceSyncOK;
 
             //下載白名單
             String strWhiteListLatestUpdateTime = m_ifdrdaLocal.getLatestWhiteListUpdateTime();
