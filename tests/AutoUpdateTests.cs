@@ -101,6 +101,14 @@ namespace FDR.Tests
         }
 
         [Fact]
+        public void ACorruptPackageIsNotTakenAsUnpacked()
+        {
+            File.WriteAllText(downloaded(), "not an archive");
+
+            Assert.False(new ZipFileDAL().UNZipFileByPro(m_sPackage));
+        }
+
+        [Fact]
         public void WithThePrimaryServerDownThePackageComesFromTheBackup()
         {
             publish("1.0.1", "localhost:2122");

@@ -153,7 +153,7 @@ namespace vs.com.dalbero.gardenor.fdr.util
                         int readSize = ftpStream.Read(buffer, 0, buffer.Length);
                         outputStream.Write(buffer, 0, readSize);
                         pbDownFile.Value += readSize;
-                        if (readSize < buffSize)
+                        if (readSize == 0)
                         {
                             break;
                         }

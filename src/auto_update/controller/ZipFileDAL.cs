@@ -112,6 +112,8 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update.controller
                     pStart.Arguments = "x \"" + strLocalFilePathName + "\" -y -aoa -o\"" + strDestPath + "\"";
                     p.StartInfo = pStart;
                     bResult = p.Start();
+                    p.BeginOutputReadLine();
+                    p.BeginErrorReadLine();
                     return WaitProcessClose(p);  
                 }
             }
@@ -146,12 +148,12 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update.controller
 
             m_ZipPCStatus = false;
 
-            if (p != null)
+            if (p != null && !p.HasExited)
             {
                 p.Kill();
             }
             
-            return bResult;
+            return bResult && (p == null || p.ExitCode == 0);
         }
 
         //压缩程序文件目录

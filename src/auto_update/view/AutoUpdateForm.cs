@@ -48,7 +48,10 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update.view
 
                     auLocal = AutoUpdateBLL.getLocalAutoUpdateModel();
                 }
-                return;
+                else
+                {
+                    return;
+                }
             }
             else
             {
