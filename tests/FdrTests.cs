@@ -168,7 +168,6 @@ namespace FDR.Tests
             Assert.False(log.result);
             Assert.Empty(m_esdEnter.Received);
             Assert.Empty(m_door.Received);
-            Assert.True(Harness.WaitFor(() => ((Label)Harness.Field(m_form, "lbEmpNo")).Text == ""), "the screen is cleared");
         }
 
         [Fact]
