@@ -31,8 +31,8 @@ namespace FDR.Tests
             local.SaveLog("kiosk", "T000", "C000", "Old", "1", "", "人臉驗證成功", "0.95", "0.1");
             Harness.Execute(Harness.Local, "UPDATE recognizeLog SET id = :id", "id", 40000);
             Harness.Execute(Harness.Local, "INSERT INTO errorlog (id, errormsg, deviceip, createtime) VALUES (:id, :msg, :ip, :t)", "id", 40001, "msg", "camera lost", "ip", "kiosk", "t", dtNow);
-            local.SaveFeatueToupdate("2", features[9], "T001");
-            local.SaveFeatueToupdate("0", features[9], "T001");
+            local.SaveFeatureToUpdate("2", features[9], "T001");
+            local.SaveFeatureToUpdate("0", features[9], "T001");
 
             StringWriter console = new StringWriter();
             TextWriter stdout = Console.Out;
@@ -59,7 +59,7 @@ namespace FDR.Tests
             Assert.Contains("Total Record Count = 2", console.ToString());
 
             Assert.Equal(3, local.getCardNoTotal());
-            Assert.Equal(10, local.CallFace_getFace(null, "T001").faceFeatures.Count);
+            Assert.Equal(10, local.getFace(null, "T001").faceFeatures.Count);
             Assert.True(local.FindWhiteList("W007", null).flag);
             Assert.False(local.FindWhiteList(null, "W008").flag);
             Assert.Empty(local.getRecognitionLogRecords());
@@ -136,7 +136,7 @@ namespace FDR.Tests
             Assert.Equal(3, new DDSUserSettings().dbnumber);
             local.SaveLog("kiosk", "T000", "C000", "Old", "0", "", "人臉驗證失敗", "0.2", "0.1");
             Assert.Equal("0.1", local.getRecognitionLogRecords().Single().minSimilarity);
-            local.SaveFeatueToupdate("1", new byte[] { 1 }, "T000");
+            local.SaveFeatureToUpdate("1", new byte[] { 1 }, "T000");
             Assert.Equal("1", local.getFaceFeatureRecords().Single().position);
         }
     }

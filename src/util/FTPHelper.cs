@@ -139,7 +139,7 @@ namespace vs.com.dalbero.gardenor.fdr.util
                     outputStream = new FileStream(sDownloadFilepath, FileMode.Create, FileAccess.Write);
                 }
 
-                ServicePointManager.ServerCertificateValidationCallback += AcceptAllCertificatePolicy;
+                ServicePointManager.ServerCertificateValidationCallback += AcceptValidCertificatePolicy;
                 lbState.Text = AutoUpdateResource.DownloadComplete;
                 response = (FtpWebResponse)request.GetResponse();
                 pbDownFile.Maximum = (int)(response.ContentLength);
@@ -191,7 +191,7 @@ namespace vs.com.dalbero.gardenor.fdr.util
             return false;//失败返回false
         }
 
-        public static bool AcceptAllCertificatePolicy(object sender, X509Certificate certificate, X509Chain chain,
+        public static bool AcceptValidCertificatePolicy(object sender, X509Certificate certificate, X509Chain chain,
              SslPolicyErrors sslPolicyErrors)
         {
             //只接受驗證無誤的服務器證書

@@ -129,7 +129,7 @@ VALUES (:kioskNo, :empNo, :cardNo, :empName, :result, :direction, :description, 
                 DDSUserSettings.Default.Save();
             }
         }
-        public FaceModel CallFace_getFace(string cardNo, string empNo)
+        public FaceModel getFace(string cardNo, string empNo)
         {
             IDCIDBAccess idcidba = DDSHelper.getLocalDBAccess(true, "Default_Local");
             try
@@ -419,7 +419,7 @@ VALUES(:cardNo,:empNo,:empName,'',:faceFeature1,'',:faceFeature2,'',:faceFeature
             }
         }
 
-        public int SaveFeatueToupdate(string position, byte[] faceFeature, string empNo)
+        public int SaveFeatureToUpdate(string position, byte[] faceFeature, string empNo)
         {
             IDCIDBAccess idcidba = DDSHelper.getLocalDBAccess(true, "Default_Local");
             try

@@ -58,7 +58,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             this.lblcount.Size = new System.Drawing.Size(85, 12);
             this.lblcount.TabIndex = 1;
             this.lblcount.Text = "(last update time)";
-            this.lblcount.Click += new System.EventHandler(this.label1_Click);
+            this.lblcount.Click += new System.EventHandler(this.lblcount_Click);
             // 
             // btnCollect
             // 

@@ -15,7 +15,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
     {
         #region 變量
         Thread m_thdLocalStoreSync;
-        FDRConfigForm m_kfdf;//FDR功能
+        FDRConfigForm m_fdrConfigForm;//FDR功能
         #endregion
         #region 屬性
 
@@ -63,10 +63,10 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
         {
             try
             {
-                AutoUpdateDAL autoUpdataDAL = new AutoUpdateDAL();
+                AutoUpdateDAL autoUpdateDAL = new AutoUpdateDAL();
 
                 // 獲得ConfigModel
-                AutoUpdateModel localConfigModel = autoUpdataDAL.GetLocalModAuto();
+                AutoUpdateModel localConfigModel = autoUpdateDAL.GetLocalModAuto();
                 this.Text = "模式選擇 " + localConfigModel.version+"";
             }
             catch (Exception)
@@ -151,7 +151,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                 //進入主  選擇頁面
                 timerCount.Dispose();
                 lblcount.Text = "";
-                if (m_kfdf == null && m_kfdf == null)
+                if (m_fdrConfigForm == null && m_fdrConfigForm == null)
                 {
                     btnRecognize_Click(null, null);
 
@@ -165,7 +165,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
         }
 
-        private void label1_Click(object sender, EventArgs e)
+        private void lblcount_Click(object sender, EventArgs e)
         {
             if (timerCount.Enabled)
             {
@@ -180,14 +180,14 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
         private void btnRecognize_Click(object sender, EventArgs e)
         {
-            if (this.m_kfdf == null)
+            if (this.m_fdrConfigForm == null)
             {
-                this.m_kfdf = new FDRConfigForm();
+                this.m_fdrConfigForm = new FDRConfigForm();
             }
 
 
             EntryMenu.s_STEP_CODE = STEP_CODE.FDRCONFIG;
-            this.m_kfdf.Show();
+            this.m_fdrConfigForm.Show();
             this.Hide();
         }
     }

@@ -75,7 +75,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             // 
             this.tmrFREnable.Enabled = true;
             this.tmrFREnable.Interval = 200;
-            this.tmrFREnable.Tick += new System.EventHandler(this.tmrFDREnable_Tick);
+            this.tmrFREnable.Tick += new System.EventHandler(this.tmrFREnable_Tick);
             // 
             // tmrCardReader
             // 

@@ -287,7 +287,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                                  && s_MinLocalSimilarity < 0.5
                                  && s_MaxLocalSimilarity > 0.5)
                             {
-                                m_ldad.SaveFeatueToupdate((s_SimilarityGlobalMinIndex + 1).ToString(), faceTemplateUsingEyes, m_fmLast.empNo);
+                                m_ldad.SaveFeatureToUpdate((s_SimilarityGlobalMinIndex + 1).ToString(), faceTemplateUsingEyes, m_fmLast.empNo);
                             }
                             break;
                         }
@@ -447,7 +447,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             tmrClear.Tick += new EventHandler(tmrClear_Tick);   
         }
 
-        private void tmrFDREnable_Tick(object sender, EventArgs e)
+        private void tmrFREnable_Tick(object sender, EventArgs e)
         {
             m_IsFREnabled = true;
         }
@@ -532,7 +532,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
         private void checkServerEmpno(string strCardNumRemote, string strEmpNo)
         {
-            FaceModel faceModel = m_ldad.CallFace_getFace(null, strEmpNo);
+            FaceModel faceModel = m_ldad.getFace(null, strEmpNo);
             if (faceModel!=null)
             {
                 if (faceModel.cardNo.ToLower() != strCardNumRemote.ToLower())
@@ -587,7 +587,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             else if (!String.IsNullOrEmpty(empNo))   // first msg is where we fire rfid with cardinfo
             {
                 this.BeginInvoke(new RefreshUserInfoShow(showUserMessage), new object[] { null, empNo, EmpName });
-                m_fmLast = m_ldad.CallFace_getFace(null, empNo);
+                m_fmLast = m_ldad.getFace(null, empNo);
             }
             else
             {

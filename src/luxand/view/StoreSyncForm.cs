@@ -176,14 +176,14 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
         private bool downloadWhitelist(DateTime dtSyncStartAt)
         {
             //获取白名單
-            List<WhiteListModel> whiteeList = m_rdadal.getWhiteList(dtSyncStartAt);
+            List<WhiteListModel> whiteList = m_rdadal.getWhiteList(dtSyncStartAt);
 
-            if (whiteeList == null || whiteeList.Count == 0)
+            if (whiteList == null || whiteList.Count == 0)
             {
                 return false;
             }
 
-            foreach (WhiteListModel whiteModel in whiteeList)
+            foreach (WhiteListModel whiteModel in whiteList)
             {
                 if (m_ifdrdaLocal.saveWhiteList(
                        whiteModel.id
@@ -210,7 +210,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
         /// <returns>下載成功：true;下載失败：false</returns>
         private bool downloadFaces(DateTime dtSyncStartAt)
         {
-            int iCountTT = 0;
+            int iCountAtUpdateTime = 0;
 
             //因為下載的數據量非常大，所以把遠程下載的內容分批下載50筆（這個量可自行決定）
             int iCountAll = m_rdadal.getFacePictureCount(dtSyncStartAt);
@@ -228,8 +228,8 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                     if (m_dtFinalUpdateTime != faceModel.updateTime
                         && m_dtFinalUpdateTime != DateTime.MinValue)
                     {
-                        Console.WriteLine("time = {0}, cou = {1}", m_dtFinalUpdateTime, iCountTT);
-                        iCountTT = 0;
+                        Console.WriteLine("time = {0}, cou = {1}", m_dtFinalUpdateTime, iCountAtUpdateTime);
+                        iCountAtUpdateTime = 0;
                     }
 
                     if (m_ifdrdaLocal.saveFacePicture(
@@ -241,7 +241,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                        , faceModel.faceFeatures) == 1)
                     {
                         m_dtFinalUpdateTime = faceModel.updateTime;
-                        iCountTT++;
+                        iCountAtUpdateTime++;
                     }
                     else
                     {
@@ -249,9 +249,9 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                     }
                 }
 
-                if (iCountTT != 0)
+                if (iCountAtUpdateTime != 0)
                 {
-                    Console.WriteLine("time = {0}, cou = {1}", m_dtFinalUpdateTime, iCountTT);
+                    Console.WriteLine("time = {0}, cou = {1}", m_dtFinalUpdateTime, iCountAtUpdateTime);
                 }
             }
 
