@@ -21,8 +21,6 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update
 
             m_thdAutoUpdateForm = new Thread(delegate(object o)
             {
-                DCIApplicationBase dca = o as DCIApplicationBase;
-
                 DDSHelper.Log(DCILogLevel.info, "AutoUpd啟動");
                 Thread.CurrentThread.CurrentUICulture = new CultureInfo("zh-TW");
 
@@ -64,7 +62,7 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update
                 }
                 catch (Exception ex)
                 {
-                    log(5, "Intertimer_Tick(): DCIProcessLife.onHeartBeating(): is failed.\n" + ex);
+                    log(DCILogLevel.ERROR, "Intertimer_Tick(): DCIProcessLife.onHeartBeating(): is failed.\n" + ex);
                 }
 
                 Thread.Sleep(3000);

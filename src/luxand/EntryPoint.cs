@@ -80,8 +80,6 @@ namespace vs.com.dalbero.gardenor.fdr.luxand
             //啟動UI Thread     ParameterizedThreadStart委派的語法，宣告一個委派物件,表示添加到線程中的方法，該方法在線程的Start方法中執行。
             this.m_thdKioskForm = new Thread(delegate(object o) //匿名函數運用
             {
-                DCIApplicationBase dcia = o as DCIApplicationBase;
-
                 DDSHelper.Log(DCILogLevel.INFO, "Kiosk啟動");
                 AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(GlobalUnhandledExceptionHandler);
                 ThreadExceptionHandler handler = new ThreadExceptionHandler();

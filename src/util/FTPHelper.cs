@@ -141,7 +141,7 @@ namespace vs.com.dalbero.gardenor.fdr.util
 
                 ServicePointManager.ServerCertificateValidationCallback += AcceptValidCertificatePolicy;
                 lbState.Text = AutoUpdateResource.DownloadComplete;
-                response = (FtpWebResponse)request.GetResponse();
+                response = request.GetResponse();
                 pbDownFile.Maximum = (int)(response.ContentLength);
                 ftpStream = response.GetResponseStream();
 

@@ -22,7 +22,6 @@ namespace vs.com.dalbero.gardenor.fdr.util
         /// <param name="url">需要连接的远程web地址</param>
         public WebServiceHelper(Uri url)
         {
-            webUrl = null;
             webUrl = url;
         }
 
@@ -45,8 +44,7 @@ namespace vs.com.dalbero.gardenor.fdr.util
         /// <returns>返回HttpWebResponse对象</returns>
         public HttpWebResponse WebServiceGet()
         {
-            Uri tempUri = null;
-            tempUri = new Uri(webUrl.ToString());
+            Uri tempUri = new Uri(webUrl.ToString());
 
             System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(CheckValidationResult);
             httpWebRequest = WebRequest.Create(tempUri) as HttpWebRequest;
@@ -63,8 +61,7 @@ namespace vs.com.dalbero.gardenor.fdr.util
         /// <returns>PUT请求对象</returns>
         public HttpWebRequest WebServicePut(string account)
         {
-            Uri tempUri = null;
-            tempUri = new Uri(webUrl + account);
+            Uri tempUri = new Uri(webUrl + account);
             System.Net.ServicePointManager.ServerCertificateValidationCallback = new System.Net.Security.RemoteCertificateValidationCallback(CheckValidationResult);
             httpWebRequest = WebRequest.Create(tempUri) as HttpWebRequest;
             httpWebRequest.Proxy = GlobalProxySelection.GetEmptyWebProxy();

@@ -159,7 +159,7 @@ namespace vs.com.dalbero.gardenor.fdr.auto_update.controller
         //压缩程序文件目录
         public String ZipExePathname
         {
-            get { return ConstData.AutoUpdateProgramPath + String.Format(@"\{0}\{1}", ConstData.ZipSubFolderUnderAutoUpdate, ConstData.ZipProgramName); ; }
+            get { return ConstData.AutoUpdateProgramPath + String.Format(@"\{0}\{1}", ConstData.ZipSubFolderUnderAutoUpdate, ConstData.ZipProgramName); }
         }
     }
 }

@@ -27,7 +27,6 @@ namespace vs.com.dalbero.gardenor.fdr.cmc103.wcf
                 MessageProperties properties = ctx.IncomingMessageProperties;
                 RemoteEndpointMessageProperty endpoint = properties[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
                 var ip = endpoint.Address;
-                var port = endpoint.Port.ToString();
                 return ip;
             }
         }

@@ -67,7 +67,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
                 // 獲得ConfigModel
                 AutoUpdateModel localConfigModel = autoUpdateDAL.GetLocalModAuto();
-                this.Text = "模式選擇 " + localConfigModel.version+"";
+                this.Text = "模式選擇 " + localConfigModel.version;
             }
             catch (Exception)
             {
@@ -96,23 +96,19 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
         /// </summary>
         private void openDataSyn()
         {
-            MethodInvoker invoker = null;
             try
             {
-                if (invoker == null)
+                MethodInvoker invoker = delegate
                 {
-                    invoker = delegate
-                    {
-                        StoreSyncForm f = new StoreSyncForm();
+                    StoreSyncForm f = new StoreSyncForm();
               
-                        f.Visible = true;
-                        f.Dispose();
-                        f.Close();
-                        CountPlus = 5;  //進入人臉辨識  倒數5秒
-                        timerCount.Enabled = true;
-                        timerCount.Start();
-                    };
-                }
+                    f.Visible = true;
+                    f.Dispose();
+                    f.Close();
+                    CountPlus = 5;  //進入人臉辨識  倒數5秒
+                    timerCount.Enabled = true;
+                    timerCount.Start();
+                };
                 this.Invoke(invoker);
             }
             catch(Exception ex)
@@ -151,7 +147,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                 //進入主  選擇頁面
                 timerCount.Dispose();
                 lblcount.Text = "";
-                if (m_fdrConfigForm == null && m_fdrConfigForm == null)
+                if (m_fdrConfigForm == null)
                 {
                     btnRecognize_Click(null, null);
 

@@ -80,7 +80,6 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
 
         private void getVersion()
         {
-            string localversion = AutoUpdateBLL.getLocalAutoUpdateModel().version;
             this.Text = this.Text+" "+AutoUpdateBLL.getLocalAutoUpdateModel().version;
         }
 
@@ -220,8 +219,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                                 {
                                     FSDK.TPoint[] eyes = fsdkci.DetectEyes();
                                     byte[] faceTemplateUsingEyes = fsdkci.GetFaceTemplateUsingEyes(ref eyes);
-                                    ThreadStart ts = () => recognizeFace(fsdkci, bitmap, faceTemplateUsingEyes);
-                                    m_atsFR[i] = ts;
+                                    m_atsFR[i] = () => recognizeFace(fsdkci, bitmap, faceTemplateUsingEyes);
                                     m_athdFR[i] = new Thread(m_atsFR[i]);
                                     m_athdFR[i].Name = DateTime.Now.ToString("yyyyMMddhhmmssfff");
                                     m_athdFR[i].Start();
@@ -264,7 +262,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
                         byte[] faceFeatureMatch = faceFeature;
                         FSDK.MatchFaces(ref faceTemplateUsingEyes, ref faceFeatureMatch, ref fSimilarity);
 
-                        m_afSimilarity[m_fmLast.faceFeatures.IndexOf(faceFeature)] = fSimilarity;
+                        m_afSimilarity[iIndexCount] = fSimilarity;
                         this.BeginInvoke(new MethodInvoker(Application.DoEvents));
 
                         //增量训练
@@ -513,8 +511,7 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.view
             if (CMCCardReaderHelper.DEV_ReadEMPCard(false))
             {
                 openLEDandWakeUpMonitor();
-                string sEncryCardId = CMCCardReaderHelper.Result;
-                m_sUserCardNo = sEncryCardId;
+                m_sUserCardNo = CMCCardReaderHelper.Result;
                 uint types = 0;
                 if (!Win32_NetHelper.InternetGetConnectedState(ref types, 0))
                 {

@@ -32,7 +32,6 @@ namespace vs.com.dalbero.gardenor.fdr.luxand.wcf
                 MessageProperties properties = ctx.IncomingMessageProperties;
                 RemoteEndpointMessageProperty endpoint = properties[RemoteEndpointMessageProperty.Name] as RemoteEndpointMessageProperty;
                 var ip = endpoint.Address;
-                var port = endpoint.Port.ToString();
                 return ip;
             }
         }
